@@ -39,6 +39,17 @@ public class SubassemblyLoaderTests
     static void Hold(string craft) =>
         EditorLogic.fetch.PartSelected = ShipConstruction.LoadShip(Write(Path.GetTempFileName(), craft)).Parts[0];
 
+    static string CancelTheWarning()
+    {
+        string shown = Frame();
+        Assert.Contains("== Warning: Bad subassembly! ==", shown);
+        Assert.True(EditorLogic.softLock);
+        Frame("Cancel");
+        Assert.Null(EditorLogic.SelectedPart);
+        Assert.False(EditorLogic.softLock);
+        return shown;
+    }
+
     [Fact]
     public void StartDrawsTheButtonOnlyInTheEditor()
     {
@@ -92,13 +103,7 @@ public class SubassemblyLoaderTests
     {
         Hold(Stuck);
         Frame("Subassembly");
-        string shown = Frame();
-        Assert.Contains("== Warning: Bad subassembly! ==", shown);
-        Assert.DoesNotContain("Save Subassembly", shown);
-        Assert.True(EditorLogic.softLock);
-        Frame("Cancel");
-        Assert.Null(EditorLogic.SelectedPart);
-        Assert.False(EditorLogic.softLock);
+        Assert.DoesNotContain("Save Subassembly", CancelTheWarning());
     }
 
     [Fact]
@@ -149,9 +154,6 @@ public class SubassemblyLoaderTests
         Frame("Probes");
         Frame("Stuck.craft");
         Assert.Equal("hub", EditorLogic.SelectedPart.name);
-        Assert.Contains("== Warning: Bad subassembly! ==", Frame());
-        Frame("Cancel");
-        Assert.Null(EditorLogic.SelectedPart);
-        Assert.False(EditorLogic.softLock);
+        CancelTheWarning();
     }
 }
