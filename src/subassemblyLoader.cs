@@ -22,11 +22,11 @@ public class subassemblyLoader : MonoBehaviour
 
     private FileBrowser fileBrowser;
 
-    WWW img1 = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/buttonDisabled.png");
-    WWW img2 = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/buttonInactive.png");
-    WWW img3 = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/buttonHover.png");
-    WWW img4 = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/file.png");
-    WWW img5 = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/folder.png");
+    WWW buttonDisabledWWW = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/buttonDisabled.png");
+    WWW buttonInactiveWWW = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/buttonInactive.png");
+    WWW buttonHoverWWW = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/buttonHover.png");
+    WWW fileIconWWW = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/file.png");
+    WWW folderIconWWW = new WWW("file://" + root + "PluginData/subassemblyLoader/icons/folder.png");
     Texture2D button;
     Texture2D buttonDisabled = new Texture2D(0, 0);
     Texture2D buttonInactive = new Texture2D(0, 0);
@@ -38,11 +38,11 @@ public class subassemblyLoader : MonoBehaviour
     {
         DontDestroyOnLoad(this);
 
-        img1.LoadImageIntoTexture(buttonDisabled);
-        img2.LoadImageIntoTexture(buttonInactive);
-        img3.LoadImageIntoTexture(buttonHover);
-        img4.LoadImageIntoTexture(fileIcon);
-        img5.LoadImageIntoTexture(folderIcon);
+        buttonDisabledWWW.LoadImageIntoTexture(buttonDisabled);
+        buttonInactiveWWW.LoadImageIntoTexture(buttonInactive);
+        buttonHoverWWW.LoadImageIntoTexture(buttonHover);
+        fileIconWWW.LoadImageIntoTexture(fileIcon);
+        folderIconWWW.LoadImageIntoTexture(folderIcon);
     }
 
     public void saveSubassembly(string filename)
