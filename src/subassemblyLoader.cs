@@ -79,13 +79,13 @@ public class subassemblyLoader : MonoBehaviour
         editor.Unlock();
 
         if (filename == null) return;
-        Part rootPart = EditorLogic.startPod;
+        Part startPod = EditorLogic.startPod;
 
         ShipConstruct SC = ShipConstruction.LoadShip(filename);
 
         // Loading a ship can replace the editor's start pod, so the one saved before the load is
         // put back.
-        EditorLogic.startPod = rootPart;
+        EditorLogic.startPod = startPod;
 
         if (editor.PartSelected)
             EditorLogic.DeletePart(editor.PartSelected);
