@@ -104,9 +104,9 @@ public class subassemblyLoader : MonoBehaviour
 
         if (!isAttachable)
         {
-            foreach (AttachNode nodes in part.attachNodes)
+            foreach (AttachNode node in part.attachNodes)
             {
-                if (!nodes.attachedPart) isAttachable = true;
+                if (!node.attachedPart) isAttachable = true;
             }
         }
         return isAttachable;
