@@ -175,11 +175,11 @@ public class subassemblyLoader : MonoBehaviour
         if (fileBrowser != null)
         {
             GUI.skin = editor.shipBrowserSkin;
-            GUIStyle mystyle = GUI.skin.FindStyle("List Item");
+            GUIStyle listItemStyle = GUI.skin.FindStyle("List Item");
 
-            mystyle.normal.textColor = XKCDColors.DarkYellow;
-            mystyle.contentOffset = new Vector2(1, 0);
-            mystyle.fontSize = 20;
+            listItemStyle.normal.textColor = XKCDColors.DarkYellow;
+            listItemStyle.contentOffset = new Vector2(1, 0);
+            listItemStyle.fontSize = 20;
 
             var currentDir = fileBrowser.CurrentDirectory.Replace('\\', '/');
             subassemblyType = "";
@@ -203,9 +203,9 @@ public class subassemblyLoader : MonoBehaviour
             }           
             // The shared "List Item" style is changed only while the browser draws and then set
             // back, so other lists in the editor skin keep their look.
-            mystyle.normal.textColor = new Color(0.739f, 0.739f, 0.739f);
-            mystyle.contentOffset = new Vector2(1, 42.4f);
-            mystyle.fontSize = 10;
+            listItemStyle.normal.textColor = new Color(0.739f, 0.739f, 0.739f);
+            listItemStyle.contentOffset = new Vector2(1, 42.4f);
+            listItemStyle.fontSize = 10;
         }
 
         if (showFilenamePrompt)
