@@ -65,11 +65,10 @@ public class subassemblyLoader : MonoBehaviour
 
         Debug.Log("../../../../" + subassemblyFolder + "/" + subassemblyType + "/" + filename);
 
-        ShipConstruct shipToSave = SC;
         // The path is relative and climbs four levels before naming the plugin folder, so the file
         // lands under the game root and not in the default ship directory; an empty category
         // leaves a double slash in it.
-        ShipConstruction.SaveShip(shipToSave, "../../../../" + subassemblyFolder + "/" + subassemblyType + "/" + filename);
+        ShipConstruction.SaveShip(SC, "../../../../" + subassemblyFolder + "/" + subassemblyType + "/" + filename);
     }
 
     public void loadSubassembly(string filename)
